@@ -31,7 +31,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
     /// <summary>
     /// Cash register device.
     /// </summary>
-    internal sealed class CashRegister : ICashRegister
+    internal sealed partial class CashRegister : ICashRegister
     {
         private readonly IApiClient apiClient;
 

@@ -69,7 +69,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
 			}
 		}
 
-		private ServiceProvider RegisterServices()
+		internal static ServiceProvider RegisterServices()
 		{
 			var services = new ServiceCollection();
 

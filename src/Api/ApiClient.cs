@@ -29,7 +29,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api
     /// HTTP-клиент для взаимодействия с Драйвер-ФП Сервер.
     /// Обёртка над HttpClient, QueryExecutor и хэндлерами верификации ПИН и авторизации.
     /// </summary>
-    internal sealed class ApiClient : IApiClient, IDisposable
+    internal sealed partial class ApiClient : IApiClient, IDisposable
     {
         private readonly JsonSerializerSettings _serializerSettings;
         private readonly HttpClientFactory _httpClientFactory;

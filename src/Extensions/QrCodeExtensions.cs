@@ -17,7 +17,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
         private static readonly Regex FdNumberRegex = new Regex(@"[?&]fd_number=(\d+)", RegexOptions.Compiled);
         private static readonly Regex FnNumberRegex = new Regex(@"[?&]fn_number=([^&]+)", RegexOptions.Compiled);
         
-        public static (int FdNumber, string FmNumber) ParseFiscalQrCode(string qrContent)
+        public static (int FdNumber, string FmNumber) ParseFiscalQrCode(this string qrContent)
         {
             if (string.IsNullOrWhiteSpace(qrContent))
             {

@@ -36,6 +36,12 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
         /// </summary>
         public event EventHandler OnAuthorizationComplete;
 
+        public AuthHandler(JsonSerializerSettings serializerSettings, ILog logger)
+        {
+            this.serializerSettings = serializerSettings;
+            this.logger = logger;
+        }
+
         public string Login { get; set; }
 
         public string Password { get; set; }
