@@ -23,6 +23,8 @@ namespace FiscalService
     public sealed class FiscalServer : IDisposable
     {
         private const string FiscalModuleNumber = "FM0000000001";
+        private static readonly int[] VatPercents = { 0, 12 };
+        private static readonly int[] StPercents = { 0, 1, 2, 3, 5 };
         private readonly HttpListener listener = new HttpListener();
         private readonly object sync = new object();
         private readonly string registrationNumber;
@@ -380,7 +382,7 @@ namespace FiscalService
 
             var goods = new JArray();
             var printMeta = new JArray();
-            var taxes = new Dictionary<int, decimal>();
+            var taxes = new Dictionary<(string Type, int Rate), decimal>();
             decimal total = 0;
             foreach (var position in positions)
             {
@@ -388,8 +390,15 @@ namespace FiscalService
                 var quantity = position.Value<decimal>("quantity");
                 var cost = Math.Round(price * quantity, 2);
                 var vat = position.Value<int>("vat");
+                var st = position.Value<int>("st");
                 total += cost;
-                taxes[vat] = (taxes.TryGetValue(vat, out var sum) ? sum : 0) + cost;
+                // Both taxes are included in the cost, so each is its share of it.
+                foreach (var tax in new[] { ("VAT", VatPercents[vat]), ("ST", StPercents[st]) })
+                {
+                    var share = cost * tax.Item2 / (100 + VatPercents[vat] + StPercents[st]);
+                    taxes[tax] = (taxes.TryGetValue(tax, out var sum) ? sum : 0) + share;
+                }
+
                 goods.Add(new JObject
                 {
                     ["goodName"] = position.Value<string>("name"),
@@ -398,7 +407,7 @@ namespace FiscalService
                     ["goodCost"] = cost,
                     ["goodBaseCost"] = cost,
                     ["vatRate"] = vat,
-                    ["stRate"] = position.Value<int>("st"),
+                    ["stRate"] = st,
                     ["measure"] = position.Value<string>("measure"),
                     ["sgtin"] = position.Value<string>("sgtin"),
                     ["name"] = position.Value<string>("name")
@@ -453,7 +462,7 @@ namespace FiscalService
             answer["cashSum"] = cash;
             answer["cashlessSum"] = cashless;
             answer["payType"] = cashless == 0 ? "CASH" : cash == 0 ? "CASHLESS" : "MIXED";
-            answer["taxRateData"] = new JArray(taxes.Select(t => new JObject { ["type"] = "VAT", ["rate"] = t.Key, ["taxCode"] = t.Key, ["sum"] = t.Value }));
+            answer["taxRateData"] = new JArray(taxes.Select(t => new JObject { ["type"] = t.Key.Type, ["rate"] = t.Key.Rate, ["sum"] = Math.Round(t.Value, 2) }));
             answer["totalSum"] = total;
             answer["fdNumber"] = fdNumber;
             answer["fiscalMark"] = FiscalMark();
