@@ -382,10 +382,10 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             DefaultCashRegisterDriverParameters;
 
         /// <summary>
-        /// The message parameter defaults to an empty string, so a state change made without a
-        /// message replaces any earlier status message.
+        /// The message parameter defaults to null, so a state change made without a message clears
+        /// any earlier status message and GetDeviceInfo falls back to the state's own text.
         /// </summary>
-        private void SetState(State newState, string message = "")
+        private void SetState(State newState, string message = null)
         {
             state = newState;
             statusMessage = message;

@@ -3,6 +3,7 @@ using System.Linq;
 using Brarovo.Front.Api.Data.Device;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Exceptions;
+using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Resources;
 using Brarovo.Front.Api.UI;
 using Xunit;
 
@@ -67,9 +68,9 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Tests
             using var host = new TestHost();
             host.Device.Setup(host.Settings);
             host.Device.Start();
-            Assert.Equal(State.Started, host.Device.GetDeviceInfo().State);
+            Assert.Equal((State.Started, PluginResources.DeviceStateRunning), (host.Device.GetDeviceInfo().State, host.Device.GetDeviceInfo().Comment));
             host.Device.Stop();
-            Assert.Equal(State.Stopped, host.Device.GetDeviceInfo().State);
+            Assert.Equal((State.Stopped, PluginResources.DeviceStateStopped), (host.Device.GetDeviceInfo().State, host.Device.GetDeviceInfo().Comment));
         }
 
         [Fact]
