@@ -2,7 +2,6 @@
  * Recognizes shift API results that come back as failures but describe a known state rather than a
  * fault.
  */
-using System.Net;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Models;
 
@@ -12,11 +11,10 @@ internal static class ApiResultExtensions
 {
     public static bool IsShiftAlreadyOpened(this ApiResult<OpenShiftResponse> response)
     {
-        // Only a failed result with a non-null Error qualifies, and then any HTTP 400 counts,
-        // whatever the error code.
+        // Only a failed result whose Error carries the already-opened code qualifies; any other
+        // HTTP 400 stays an error.
         return response is { IsSuccess: false, Error: { } error } &&
-               (error.HttpStatus == HttpStatusCode.BadRequest ||
-                error.ErrorCode == 40011);
+               error.ErrorCode == 40011;
     }
 
     public static bool IsSessionAlreadyClosed(this ApiResult<CloseShiftResponse> response)

@@ -73,6 +73,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Tests
 
             Assert.True(ApiResult<OpenShiftResponse>.Failure(new ApiErrorResponse { HttpStatus = HttpStatusCode.Conflict, ErrorCode = 40011 }).IsShiftAlreadyOpened());
             Assert.False(ApiResult<OpenShiftResponse>.Failure(new ApiErrorResponse { HttpStatus = HttpStatusCode.Unauthorized, ErrorCode = 4011 }).IsShiftAlreadyOpened());
+            Assert.False(ApiResult<OpenShiftResponse>.Failure(new ApiErrorResponse { HttpStatus = HttpStatusCode.BadRequest, ErrorCode = 4000 }).IsShiftAlreadyOpened());
             Assert.True(ApiResult<CloseShiftResponse>.Failure(new ApiErrorResponse { ErrorCode = 40918 }).IsSessionAlreadyClosed());
             Assert.False(ApiResult<CloseShiftResponse>.Success(new CloseShiftResponse()).IsSessionAlreadyClosed());
 
