@@ -13,13 +13,21 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
         /// </summary>
         public static HttpRequestMessage Clone(this HttpRequestMessage request)
         {
-            // The clone shares the original's Content object rather than a copy, so disposing one
-            // message's content also disposes the other's.
+            // The clone gets a copy of the original's body and content headers, so disposing one
+            // message leaves the other's content readable for a later resend.
             var clone = new HttpRequestMessage(request.Method, request.RequestUri)
             {
-                Content = request.Content,
                 Version = request.Version
             };
+
+            if (request.Content != null)
+            {
+                clone.Content = new ByteArrayContent(request.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
+                foreach (var header in request.Content.Headers)
+                {
+                    clone.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+            }
 
             foreach (var header in request.Headers)
             {

@@ -123,6 +123,22 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Tests
         }
 
         [Fact]
+        public void ARequestCanBeClonedAgainAfterAnEarlierCloneIsDisposed()
+        {
+            using var request = new HttpRequestMessage(HttpMethod.Post, "driver/cash-transaction/deposit")
+            {
+                Content = new StringContent("{\"amount\":10}", Encoding.UTF8, "application/json")
+            };
+            using (request.Clone())
+            {
+            }
+
+            using var resent = request.Clone();
+            Assert.Equal("{\"amount\":10}", resent.Content.ReadAsStringAsync().Result);
+            Assert.Equal("application/json", resent.Content.Headers.ContentType.MediaType);
+        }
+
+        [Fact]
         public async Task GzipHandlerCompressesTheRequestBody()
         {
             var inner = new CapturingHandler();
