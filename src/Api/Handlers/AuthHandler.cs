@@ -70,6 +70,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                 {
                     return responseAuth;
                 }
+
+                responseAuth.Dispose();
             }
 
             // TryAddWithoutValidation passes the token exactly as stored, with no scheme prefix
@@ -87,6 +89,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                 if (apiError != null && apiError.IsUnauthorized())
                 {
                     this.logger.Warn("Not logged in. Authorization...");
+                    response.Dispose();
 
                     _ = this.AuthInternal(client, out HttpResponseMessage responseAuth);
 
@@ -94,6 +97,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                     {
                         return responseAuth;
                     }
+
+                    responseAuth.Dispose();
 
                     // An HttpRequestMessage that was already sent cannot be sent again, so a clone
                     // goes out with its header replaced. This happens once, and a second

@@ -67,6 +67,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                 {
                     return responseVerify;
                 }
+
+                responseVerify.Dispose();
             }
 
             HttpResponseMessage response = this.Call.Execute(client, request);
@@ -80,6 +82,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                 if (apiError != null && apiError.IsNotVerifyPin())
                 {
                     this.logger.Warn("PIN has not been verified. Verifying...");
+                    response.Dispose();
 
                     _ = this.VerifyPinInternal(client, out HttpResponseMessage responseVerify);
 
@@ -87,6 +90,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                     {
                         return responseVerify;
                     }
+
+                    responseVerify.Dispose();
 
                     // No header has to change here, so the clone is resent as it is, and a second
                     // failure is returned to the caller.
