@@ -4,6 +4,7 @@
  * definitions in a fixed order.
  */
 using Brarovo.Front.Api.Data.Device.Settings;
+using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Enums;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Resources;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +58,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
         /// gives 1.
         /// </summary>
         public int DefaultCalcItemAttributeCode => 
-				int.TryParse(GetEnumSetting("DefaultCalcItemAttributeCode")?.Name, out var code) ? code : 1;
+				int.TryParse(GetEnumSetting("DefaultCalcItemAttributeCode")?.Name, out var code) ? code : CalcItemAttributeCodes.ServiceCode;
 
 		/// <summary>
 		/// Lookups that find nothing return an empty string here, 0 for numbers and false for

@@ -3,6 +3,7 @@
  * one is enough.
  */
 using System.Net;
+using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Models;
 
 namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions;
@@ -12,7 +13,7 @@ internal static class ApiErrorResponseExtensions
     public static bool IsUnauthorized(this ApiErrorResponse error)
     {
         return error.HttpStatus == HttpStatusCode.Unauthorized ||
-               error.ErrorCode == 4011;
+               error.ErrorCode == ApiErrors.ReauthorizationRequired;
     }
 
     /// <summary>
@@ -22,6 +23,6 @@ internal static class ApiErrorResponseExtensions
     {
         // Because of the OR, any HTTP 404 counts here, whatever the error code is.
         return error.HttpStatus == HttpStatusCode.NotFound ||
-               error.ErrorCode == 40417;
+               error.ErrorCode == ApiErrors.NotVerifyPin;
     }
 }

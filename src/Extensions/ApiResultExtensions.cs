@@ -14,13 +14,13 @@ internal static class ApiResultExtensions
         // Only a failed result whose Error carries the already-opened code qualifies; any other
         // HTTP 400 stays an error.
         return response is { IsSuccess: false, Error: { } error } &&
-               error.ErrorCode == 40011;
+               error.ErrorCode == ApiErrors.ShiftAlreadyOpened;
     }
 
     public static bool IsSessionAlreadyClosed(this ApiResult<CloseShiftResponse> response)
     {
-        // When Error is null the comparison is with null, which is not 40918, so a result without
+        // When Error is null the comparison is with null, which is not that code, so a result without
         // an error returns false.
-        return response.Error?.ErrorCode == 40918;
+        return response.Error?.ErrorCode == ApiErrors.ShiftNotOpened;
     }
 }
