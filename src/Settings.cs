@@ -39,26 +39,26 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
         }
 
         public CashRegisterSettings CashRegisterSettings => cashRegisterSettings;
-        public string BaseUrl => GetStringSetting("BaseUrl");
-        public string RegistrationNumber => GetStringSetting("RegistrationNumber");
-        public string Login => GetStringSetting("Login");
-        public string Password => GetStringSetting("Password");
-        public string Pin => GetStringSetting("Pin");
-        public int ReceiptWidth => GetIntSetting("ReceiptWidth");
-        public int RequestTimeout => GetIntSetting("RequestTimeout");
-        public int ConnectionTimeout => GetIntSetting("ConnectionTimeout");
-        public string TelemetryCollectorUrl => GetStringSetting("TelemetryCollectorUrl");
-        public string TelemetryAuthToken => GetStringSetting("TelemetryAuthToken");
-        public bool TelemetryCollectMetrics => GetBoolSetting("TelemetryCollectMetrics");
-        public bool TelemetryCollectTraces => GetBoolSetting("TelemetryCollectTraces");
-        public int TelemetryExportInterval => GetIntSetting("TelemetryExportInterval");
+        public string BaseUrl => GetStringSetting(SettingsDefaults.BaseUrlSettingName);
+        public string RegistrationNumber => GetStringSetting(SettingsDefaults.RegistrationNumberSettingName);
+        public string Login => GetStringSetting(SettingsDefaults.LoginSettingName);
+        public string Password => GetStringSetting(SettingsDefaults.PasswordSettingName);
+        public string Pin => GetStringSetting(SettingsDefaults.PinSettingName);
+        public int ReceiptWidth => GetIntSetting(SettingsDefaults.ReceiptWidthSettingName);
+        public int RequestTimeout => GetIntSetting(SettingsDefaults.RequestTimeoutSettingName);
+        public int ConnectionTimeout => GetIntSetting(SettingsDefaults.ConnectionTimeoutSettingName);
+        public string TelemetryCollectorUrl => GetStringSetting(SettingsDefaults.TelemetryCollectorUrlSettingName);
+        public string TelemetryAuthToken => GetStringSetting(SettingsDefaults.TelemetryAuthTokenSettingName);
+        public bool TelemetryCollectMetrics => GetBoolSetting(SettingsDefaults.TelemetryCollectMetricsSettingName);
+        public bool TelemetryCollectTraces => GetBoolSetting(SettingsDefaults.TelemetryCollectTracesSettingName);
+        public int TelemetryExportInterval => GetIntSetting(SettingsDefaults.TelemetryExportIntervalSettingName);
         /// <summary>
         /// Parses the Name of the enum value flagged as default; for example a default named "3"
         /// gives 3, while a missing setting, no default value or a non-numeric name such as "abc"
         /// gives 1.
         /// </summary>
         public int DefaultCalcItemAttributeCode => 
-				int.TryParse(GetEnumSetting("DefaultCalcItemAttributeCode")?.Name, out var code) ? code : CalcItemAttributeCodes.ServiceCode;
+				int.TryParse(GetEnumSetting(SettingsDefaults.DefaultCalcItemAttributeCodeSettingName)?.Name, out var code) ? code : CalcItemAttributeCodes.ServiceCode;
 
 		/// <summary>
 		/// Lookups that find nothing return an empty string here, 0 for numbers and false for

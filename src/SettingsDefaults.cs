@@ -6,6 +6,7 @@
  * from the matching constant, so the key and the setting cannot drift apart.
  */
 using Brarovo.Front.Api.Data.Device.Settings;
+using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Enums;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Resources;
 using System.Collections.Generic;
 
@@ -188,8 +189,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             IsList = true,
             Values = new List<DeviceCustomEnumSettingValue>(2)
             {
-                new DeviceCustomEnumSettingValue("0", PluginResources.CalcItemAttributeProduct),
-                new DeviceCustomEnumSettingValue("1", PluginResources.CalcItemAttributeService)
+                new DeviceCustomEnumSettingValue(CalcItemAttributeCodes.Product, PluginResources.CalcItemAttributeProduct),
+                new DeviceCustomEnumSettingValue(CalcItemAttributeCodes.Service, PluginResources.CalcItemAttributeService)
                 {
                     IsDefault = true
                 }

@@ -60,14 +60,14 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
                 switch (sale.Vat)
                 {
                     case 0m:
-                        return "VAT_0";
+                        return VatTypes.Vat0;
                     case 12m:
-                        return "VAT_12";
+                        return VatTypes.Vat12;
                 }
             }
             else
             {
-                return "VAT_0";
+                return VatTypes.Vat0;
             }
 
             throw new DeviceException(string.Format(PluginResources.UnsupportedVat, sale.Vat));

@@ -11,6 +11,7 @@ using System.Linq;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api;
+using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Enums;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Models;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Resources;
@@ -40,7 +41,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services
         public TaxRateProvider(ILog logger)
         {
             this.logger = logger;
-            SupportedStRates = new[] { "ST_0", "ST_1", "ST_2", "ST_3", "ST_5" };
+            SupportedStRates = new[] { StTypes.St0, StTypes.St1, StTypes.St2, StTypes.St3, StTypes.St5 };
         }
 
         public void LoadActualData(IApiClient apiClient)
@@ -181,8 +182,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services
         {
             return vatRate switch
             {
-                "VAT_0" => 0,
-                "VAT_12" => 1,
+                VatTypes.Vat0 => 0,
+                VatTypes.Vat12 => 1,
                 _ => throw new DeviceException(string.Format(PluginResources.VatRateIsNotSupported, vatRate))
             };
         }
@@ -191,8 +192,8 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services
         {
             return vatRate switch
             {
-                "VAT_0" => 0,
-                "VAT_12" => 12,
+                VatTypes.Vat0 => 0,
+                VatTypes.Vat12 => 12,
                 _ => throw new DeviceException(string.Format(PluginResources.VatRateIsNotSupported, vatRate))
             };
         }

@@ -128,7 +128,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
             using (var request = new HttpRequestMessage(HttpMethod.Post, Path))
             {
                 string jsonContent = JsonConvert.SerializeObject(new AuthRequest { Login = this.Login, Password = this.Password }, this.serializerSettings);
-                request.Content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
+                request.Content = new StringContent(jsonContent, Encoding.UTF8, ApiClient.JsonMediaType);
 
                 this.logger.Request(request);
 

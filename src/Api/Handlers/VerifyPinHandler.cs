@@ -121,7 +121,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Handlers
                     Pin = this.Pin
                 }, this.serializerSettings);
 
-                request.Content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
+                request.Content = new StringContent(jsonContent, Encoding.UTF8, ApiClient.JsonMediaType);
 
                 this.logger.Request(request);
 
