@@ -158,8 +158,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             Stop();
             // The cast throws InvalidCastException if the front passes settings of another type,
             // and by then Stop has already run.
-            var cashRegisterSettings = (CashRegisterSettings) newSettings;
-            settings = new Settings(cashRegisterSettings);
+            settings = new Settings((CashRegisterSettings) newSettings);
 
             if (wasStarted)
                 Start();
@@ -261,9 +260,9 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             {
                 logger.Info("A cash amount was requested.");
                 var cashTransactionResponse = apiClient.CashTransaction().EnsureSuccess();
-                // The service total is converted to double for the front's field, and the log line
-                // below prints it with two decimals.
-                result.CashPaymentSum = (double) cashTransactionResponse.TotalAmount;
+                // The service total goes to the front's field as it is, and the log line below
+                // prints it with two decimals.
+                result.CashPaymentSum = cashTransactionResponse.TotalAmount;
                 logger.InfoFormat("Cash total amount: {0:F2}", result.CashPaymentSum);
             }
 

@@ -56,7 +56,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             // Combines the ordered default settings with a protocol version setting that offers a
             // single value marked as default. It reuses CashRegister's static payment type and tax
             // lists rather than copies.
-            var settings = new CashRegisterSettings
+            return new CashRegisterSettings
             {
                 FactoryCode = FactoryCode,
                 Description = Description,
@@ -78,8 +78,6 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
                 FiscalRegisterPaymentTypes = CashRegister.PaymentTypes,
                 FiscalRegisterTaxItems = CashRegister.TaxItems
             };
-
-            return settings;
         }
         
         /// <inheritdoc />

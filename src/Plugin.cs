@@ -18,7 +18,6 @@ using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Resources;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services;
 using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services.Telemetry;
 using HttpClient = System.Net.Http.HttpClient;
-using Brarovo.Front.Api.FpoKyrgyzstanPlugin;
 
 namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
 {

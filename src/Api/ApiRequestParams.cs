@@ -30,7 +30,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api
             string path,
             ApiRequestHeaders? headers = null,
             HttpMethod? method = null)
-            : this(path, (object?)null, headers, method)
+            : this(path, null, headers, method)
         {
         }
 

@@ -17,7 +17,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
         /// </summary>
         public static bool HasValidItemCategory(this ChequeSale sale)
         {
-            return int.TryParse(sale.ItemCategory, out var itemCategory);
+            return int.TryParse(sale.ItemCategory, out _);
         }
 
         public static int GetCalcItemAttributeCode(this ChequeSale sale, int defaultCalcItemAttributeCode)

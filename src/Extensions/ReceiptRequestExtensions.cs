@@ -474,7 +474,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
             long kopPerItem = totalKop / count;
 
             // Price = kopPerItem / 100.
-            decimal basePrice = (decimal)kopPerItem / 100m;
+            decimal basePrice = kopPerItem / 100m;
             decimal baseItemCost = Math.Round(basePrice * (count - 1), 2, MidpointRounding.AwayFromZero);
             decimal extraItemCost = target.Cost - baseItemCost;
 
@@ -658,10 +658,9 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
                 return (fdNumber, runtimeState.FiscalModuleNumber);
             }
 
-            // Fallback to the fiscal QR code format as a barcode payload.
-            (int OrderNumber, string FiscalModuleFactoryNumber) fromBarcode = barcodeText.ParseFiscalQrCode();
-            // The QR's order number becomes the FD number and its factory number the FM number.
-            return (fromBarcode.OrderNumber, fromBarcode.FiscalModuleFactoryNumber);
+            // Fallback to the fiscal QR code format as a barcode payload, which carries both the
+            // FD number and the FM number.
+            return barcodeText.ParseFiscalQrCode();
         }
 
         /// <summary>

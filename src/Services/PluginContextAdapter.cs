@@ -4,7 +4,6 @@
  * interface rather than on static members.
  */
 using System;
-using Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services;
 
 namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Services
 {
