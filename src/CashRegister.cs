@@ -184,14 +184,14 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
                 var receiptRequest = chequeTask.ToReceiptRequest(apiClient, settings.DefaultCalcItemAttributeCode,
                     viewManager, operationService, runtimeState, this.logger);
                 var receiptResponse = apiClient.Receipt(receiptRequest).EnsureSuccess();
-                var response = BuildSuccessResult().UpdateWith(receiptResponse);
+                var result = BuildSuccessResult().UpdateWith(receiptResponse);
                 // Printing runs only after the fiscal service has accepted the receipt. An
                 // exception from printing therefore reaches the catch below with the receipt
                 // already registered.
                 receiptPrintingService.Print(DeviceId, chequeTask, receiptResponse, operationService, logger);
                 
                 logger.MethodFinished();
-                return response;
+                return result;
             }
             catch (Exception exc)
             {

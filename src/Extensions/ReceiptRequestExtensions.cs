@@ -77,17 +77,17 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
             // Change is the amount by which cash plus card exceeds the remaining total, never
             // below 0; e.g. a total of 450 paid with 500 cash gives change 50 and a cash sum of
             // 450.
-            decimal deliveryCharge = Math.Max(0, (cashPayment + cardPayment) - chequeResultSum);
-            decimal cashlessSum = cashPayment - deliveryCharge;
+            decimal deliverySum = Math.Max(0, (cashPayment + cardPayment) - chequeResultSum);
+            decimal cashSum = cashPayment - deliverySum;
 
             // TotalSum is the same amount ApplyPrepaymentDiscount aimed the positions at.
             var request = new ReceiptRequest
             {
                 OperationType = ReceiptOperationTypes.Income,
                 PaySum = cashPayment + cardPayment,
-                DeliverySum = deliveryCharge,
+                DeliverySum = deliverySum,
                 TotalSum = chequeResultSum,
-                TotalCashSum = cashlessSum,
+                TotalCashSum = cashSum,
                 TotalCashlessSum = cardPayment,
                 Positions = positions
             };
@@ -315,7 +315,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
             // The flag is true when the correction is positive. The whole amount then goes to one
             // donor, and the same flag lets the donor search accept lines whose current cost is
             // zero.
-            bool isNegative = correction > 0;
+            bool isPositive = correction > 0;
             // Marks donors whose cost reached zero during deduction so the search never returns
             // them again.
             var drained = new bool[positions.Count];
@@ -323,7 +323,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
 
             log.InfoFormat(
                 "  ApplyCorrection: sign={0}, initialCorrection={1:F2}, positionsCount={2}",
-                isNegative ? "positive" : "negative",
+                isPositive ? "positive" : "negative",
                 correction,
                 positions.Count);
 
@@ -335,7 +335,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
             while (correction != 0)
             {
                 donorStep++;
-                int donorIdx = FindDonorPosition(positions, originalCosts, drained, isNegative);
+                int donorIdx = FindDonorPosition(positions, originalCosts, drained, isPositive);
                 if (donorIdx < 0)
                 {
                     log.WarnFormat(
@@ -348,7 +348,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
 
                 ReceiptPosition donor = positions[donorIdx];
 
-                if (isNegative)
+                if (isPositive)
                 {
                     log.InfoFormat(
                         "  ApplyCorrection iteration {0}: donor[{1}] \"{2}\", Cost {3:F2} → {4:F2}",
@@ -546,12 +546,12 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
 
             // Null for prepayment refunds and whenever the order's last cheque number is missing
             // or not a positive integer.
-            int? firstFd = ResolveFdNumberFromOrder(chequeTask, operationService);
+            int? originFd = ResolveFdNumberFromOrder(chequeTask, operationService);
             // The module number from runtime state is paired only with an FD found on the order.
-            string? firstFn = firstFd.HasValue ? runtimeState.FiscalModuleNumber : null;
+            string? originFn = originFd.HasValue ? runtimeState.FiscalModuleNumber : null;
 
             // For prepayment refunds a valid document reference replaces both numbers; otherwise
-            // firstFd stays null and the dialog below is used.
+            // originFd stays null and the dialog below is used.
             if (chequeTask.PrepaymentIds?.Count > 0)
             {
                 // the cheque task references the original fiscal document —
@@ -560,24 +560,24 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Extensions
                     chequeTask, operationService, log);
                 if (fromDocument != null)
                 {
-                    firstFd = fromDocument.Value.Item1;
-                    firstFn = fromDocument.Value.Item2;
+                    originFd = fromDocument.Value.Item1;
+                    originFn = fromDocument.Value.Item2;
                 }
             }
 
             // Reached when neither source gave an FD; the dialog throws on cancel or unusable
-            // input, so past this block firstFd has a value.
-            if (!firstFd.HasValue)
+            // input, so past this block originFd has a value.
+            if (!originFd.HasValue)
             {
                 (int Fd, string Fn) refundData = RequestRefundDataFromUser(viewManager, runtimeState);
-                firstFd = refundData.Fd;
-                firstFn = refundData.Fn;
+                originFd = refundData.Fd;
+                originFn = refundData.Fn;
             }
 
             // Set last, so the request only becomes a return once an origin FD is known.
             request.OperationType = ReceiptOperationTypes.IncomeReturn;
-            request.OriginFdNumber = firstFd;
-            request.OriginFnSerialNumber = firstFn;
+            request.OriginFdNumber = originFd;
+            request.OriginFnSerialNumber = originFn;
         }
 
         /// <summary>

@@ -31,13 +31,13 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin.Api.Queries
         /// </summary>
         public QueryExecutor Build()
         {
-            var queryManager = new QueryExecutor();
+            var executor = new QueryExecutor();
             while (handlers.Count > 0)
             {
-                queryManager.WrapBy(handlers.Pop());
+                executor.WrapBy(handlers.Pop());
             }
 
-            return queryManager;
+            return executor;
         }
 
         private readonly Stack<IRequestHandler> handlers = new Stack<IRequestHandler>();
