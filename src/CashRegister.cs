@@ -196,7 +196,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
             catch (Exception exc)
             {
                 logger.Error("DoCheque failed: " + exc.Message);
-                // определение типа ошибки идет на основвное той, которая возникает в API (например, пересменка)
+                // определение типа ошибки идет на основании той, которая возникает в API (например, пересменка)
                 // поэтому здесь просто ошибки пробрасываются далее
                 throw;
             }
@@ -331,7 +331,7 @@ namespace Brarovo.Front.Api.FpoKyrgyzstanPlugin
         {
             logger.MethodStarted();
             CheckDeviceIsStarted();
-            // Directly opening cash dwawer is not supported by driver.
+            // Directly opening cash drawer is not supported by driver.
             // Fiscal cash registers always open cash drawer during operations with cash.
         }
 
