@@ -19,8 +19,8 @@ internal static class ApiResultExtensions
 
     public static bool IsSessionAlreadyClosed(this ApiResult<CloseShiftResponse> response)
     {
-        // When Error is null the comparison is with null, which is not that code, so a result without
-        // an error returns false.
+        // When Error is null the comparison is with null, which is not that code, so a result
+        // without an error returns false.
         return response.Error?.ErrorCode == ApiErrors.ShiftNotOpened;
     }
 }
